@@ -1,0 +1,9 @@
+namespace PhotoEditor
+{
+    /// <summary>
+    /// Declares no members, so it carries no state or behavior.
+    /// </summary>
+    public class PlaceholderClass
+    {
+    }
+}
