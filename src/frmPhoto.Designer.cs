@@ -55,6 +55,7 @@ namespace PhotoEditor
             // 
             // picView
             // 
+            this.picView.ContextMenuStrip = this.contextMenuStrip1;
             this.picView.BackColor = System.Drawing.Color.FromArgb(224, 224, 224);
             this.picView.Dock = System.Windows.Forms.DockStyle.Fill;
             this.picView.Location = new System.Drawing.Point(0, 0);

@@ -23,8 +23,7 @@ namespace PhotoEditor
         public frmPhoto(string path, string uuid)
         {
             InitializeComponent();
-            this.uuid = uuid;
-            yunPath = path;
+            picView.AllowDrop = true;
             if (uuid.IsEmpty())
             {
                 uuid = Guid.NewGuid().ToString();
@@ -34,6 +33,8 @@ namespace PhotoEditor
 
                 }
             }
+            this.uuid = uuid;
+            yunPath = path;
         }
 
         //把本地文件上传到阿里云
@@ -233,10 +234,10 @@ namespace PhotoEditor
                 }
                 resizeBitmap = new Bitmap(bitmap, srcWidth, srcHeigh);
 
-                Graphics g = Graphics.FromImage(bitmap);
+                Graphics g = Graphics.FromImage(resizeBitmap);
                 g.InterpolationMode = InterpolationMode.HighQualityBicubic;
                 g.SmoothingMode = SmoothingMode.HighQuality;
-                g.DrawImage(resizeBitmap, new RectangleF(0, 0, srcWidth, srcHeigh),
+                g.DrawImage(bitmap, new RectangleF(0, 0, srcWidth, srcHeigh),
                                     new Rectangle(0, 0, bitmap.Width, bitmap.Height), GraphicsUnit.Pixel);
                 // The source bitmap is disposed here, so callers must use only the returned one.
                 bitmap.Dispose();
@@ -261,6 +262,7 @@ namespace PhotoEditor
                 string filePath = openFileDialog1.FileName;
                 Bitmap bmp = new Bitmap(filePath, false);
                 bmp = resizePic(bmp);
+                picView.Image = bmp;
                 uploadPic(bmp);
             }
         }
@@ -303,6 +305,7 @@ namespace PhotoEditor
                     {
                         Bitmap bmp = GetPicFromWeb(filePath);
                         bmp = resizePic(bmp);
+                        picView.Image = bmp;
                         uploadPic(bmp);
                     }
                 }
@@ -310,11 +313,11 @@ namespace PhotoEditor
         }
 
         /// <summary>
-        /// Only file drops get the Copy effect; other drags keep the default None.
+        /// File and text drops get the Copy effect; other drags keep the default None.
         /// </summary>
         private void frmPhoto_DragEnter(object sender, DragEventArgs e)
         {
-            if (e.Data.GetDataPresent(DataFormats.FileDrop))
+            if (e.Data.GetDataPresent(DataFormats.FileDrop) || e.Data.GetDataPresent(DataFormats.Text))
                 e.Effect = DragDropEffects.Copy; //拖放的效果：拷贝
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -43,6 +44,110 @@ namespace PhotoEditor.Tests
                 // The form reads the ETag that the store returns for the saved picture.
                 Assert.True(form.uploadAliyun(AppDomain.CurrentDomain.BaseDirectory + @"\temp\temp.jpg"));
             }
+        }
+
+        [Fact]
+        public void LocalFileFromContextMenuIsShownAndStored()
+        {
+            string file = SaveFile(Picture(900, 1800), "local.png");
+            using (var form = new frmPhoto("metel/courseimg/", "local"))
+            {
+                var dialog = Get<OpenFileDialog>(form, "openFileDialog1");
+                dialog.InitialDirectory = store;
+                dialog.FileName = file;
+                // The dialog lists its folder on a thread of its own; it is accepted once that is done.
+                var timer = new Timer { Interval = 1000 };
+                timer.Tick += (sender, e) =>
+                {
+                    foreach (Form open in Application.OpenForms)
+                    {
+                        if (open != form && open.Visible && open.AcceptButton != null)
+                        {
+                            timer.Stop();
+                            open.AcceptButton.PerformClick();
+                            return;
+                        }
+                    }
+                };
+                timer.Start();
+                Get<PictureBox>(form, "picView").ContextMenuStrip.Items["tsmiLocaPicFile"].PerformClick();
+                timer.Dispose();
+
+                Assert.Equal(new Size(360, 720), StoredSize("metel/courseimg/local"));
+                Assert.Equal(new Size(360, 720), Get<PictureBox>(form, "picView").Image.Size);
+            }
+        }
+
+        [Fact]
+        public void DroppedFileIsShownAndStored()
+        {
+            string file = SaveFile(Picture(1000, 333), "dropped.jpg");
+            using (var form = new frmPhoto("metel/courseimg/", "dropped"))
+            {
+                Assert.True(Get<PictureBox>(form, "picView").AllowDrop);
+                Assert.Equal(DragDropEffects.Copy, Drop(form, new DataObject(DataFormats.FileDrop, new[] { file })));
+
+                Assert.Equal(new Size(720, 239), StoredSize("metel/courseimg/dropped"));
+                Assert.Equal(new Size(720, 239), Get<PictureBox>(form, "picView").Image.Size);
+            }
+        }
+
+        [Fact]
+        public void DroppedPathAsTextIsStored()
+        {
+            string file = SaveFile(Picture(640, 480), "path.png");
+            using (var form = new frmPhoto("metel/courseimg/", "path"))
+            {
+                Assert.Equal(DragDropEffects.Copy, Drop(form, new DataObject(DataFormats.Text, file)));
+
+                Assert.Equal(new Size(640, 480), StoredSize("metel/courseimg/path"));
+            }
+        }
+
+        [Fact]
+        public void DroppedGifWithIndexedColoursIsStored()
+        {
+            string file = SaveFile(Picture(300, 200), "indexed.gif", ImageFormat.Gif);
+            using (var form = new frmPhoto("metel/courseimg/", "indexed"))
+            {
+                Drop(form, new DataObject(DataFormats.FileDrop, new[] { file }));
+
+                Assert.Equal(new Size(300, 200), StoredSize("metel/courseimg/indexed"));
+            }
+        }
+
+        [Fact]
+        public void FormWithoutUuidOrPathStoresUnderPersonAndNewUuid()
+        {
+            string file = SaveFile(Picture(100, 100), "person.png");
+            using (var form = new frmPhoto("", ""))
+            {
+                Drop(form, new DataObject(DataFormats.FileDrop, new[] { file }));
+
+                string uuid = Get<string>(form, "uuid");
+                Guid.Parse(uuid);
+                Assert.Equal(new Size(100, 100), StoredSize("person/" + uuid.Substring(0, 2) + "/" + uuid));
+            }
+        }
+
+        private DragDropEffects Drop(frmPhoto form, DataObject data)
+        {
+            var e = new DragEventArgs(data, 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
+            Call(form, "frmPhoto_DragEnter", form, e);
+            if (e.Effect != DragDropEffects.None)
+            {
+                Call(form, "frmPhoto_DragDrop", form, e);
+            }
+            return e.Effect;
+        }
+
+        private string SaveFile(Bitmap picture, string name, ImageFormat format = null)
+        {
+            Directory.CreateDirectory(store);
+            string file = Path.Combine(store, name);
+            picture.Save(file, format ?? ImageFormat.Png);
+            picture.Dispose();
+            return file;
         }
 
         private static Bitmap Picture(int width, int height)
