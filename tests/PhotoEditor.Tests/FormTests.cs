@@ -2,7 +2,10 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using PhotoEditor;
 using Xunit;
@@ -56,7 +59,7 @@ namespace PhotoEditor.Tests
                 dialog.InitialDirectory = store;
                 dialog.FileName = file;
                 // The dialog lists its folder on a thread of its own; it is accepted once that is done.
-                var timer = new Timer { Interval = 1000 };
+                var timer = new System.Windows.Forms.Timer { Interval = 1000 };
                 timer.Tick += (sender, e) =>
                 {
                     foreach (Form open in Application.OpenForms)
@@ -130,6 +133,77 @@ namespace PhotoEditor.Tests
             }
         }
 
+        [Fact]
+        public void OpenedWithStoredUuidShowsItAndClosesOk()
+        {
+            string file = SaveFile(Picture(400, 300), "stored.png");
+            using (var upload = new frmPhoto("metel/courseimg/", "stored"))
+            {
+                Drop(upload, new DataObject(DataFormats.FileDrop, new[] { file }));
+            }
+            StartHost();
+            var form = new frmPhoto("", "stored");
+            form.Show();
+
+            Assert.Equal(new Size(400, 300), Get<PictureBox>(form, "picView").Image.Size);
+            Assert.Equal("stored", Get<ToolStripStatusLabel>(form, "tsslID").Text);
+            form.Close();
+            Assert.Equal(DialogResult.OK, form.DialogResult);
+        }
+
+        [Fact]
+        public void DroppedWebLinkIsDownloadedScaledAndStored()
+        {
+            SaveFile(Picture(1440, 900), Path.Combine("hz-img-nar-gd", "web.png"));
+            StartHost();
+            using (var form = new frmPhoto("metel/courseimg/", "weblink"))
+            {
+                Drop(form, new DataObject(DataFormats.Text, "http://img.photohost.example/web.png"));
+
+                Assert.Equal(new Size(720, 450), StoredSize("metel/courseimg/weblink"));
+                Assert.Equal(new Size(720, 450), Get<PictureBox>(form, "picView").Image.Size);
+            }
+        }
+
+        [Fact]
+        public void DroppedLinkToMissingPictureLeavesErrorAndStoresNothing()
+        {
+            StartHost();
+            using (var form = new frmPhoto("metel/courseimg/", "missing"))
+            {
+                Drop(form, new DataObject(DataFormats.Text, "http://img.photohost.example/metel/courseimg/none"));
+
+                Assert.Contains("404", Get<ToolStripStatusLabel>(form, "tsslMsg").Text);
+                Assert.False(Directory.Exists(Path.Combine(store, "hz-img-nar-gd")));
+            }
+        }
+
+        /// <summary>
+        /// Starts the picture host stand-in on the bucket folder and sends web requests through it.
+        /// </summary>
+        private void StartHost()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var args = new[] { port.ToString(), Path.Combine(store, "hz-img-nar-gd") };
+            new Thread(() => Assembly.Load("PhotoHost").EntryPoint.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
+            for (int i = 0; ; i++)
+            {
+                try
+                {
+                    new TcpClient("127.0.0.1", port).Close();
+                    break;
+                }
+                catch (SocketException) when (i < 50)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
+        }
+
         private DragDropEffects Drop(frmPhoto form, DataObject data)
         {
             var e = new DragEventArgs(data, 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
@@ -143,8 +217,8 @@ namespace PhotoEditor.Tests
 
         private string SaveFile(Bitmap picture, string name, ImageFormat format = null)
         {
-            Directory.CreateDirectory(store);
             string file = Path.Combine(store, name);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
             picture.Save(file, format ?? ImageFormat.Png);
             picture.Dispose();
             return file;
