@@ -10,7 +10,8 @@ namespace Guodao.IO
         public static void CreateFileDirectory(string filePath)
         {
             string directory = Path.GetDirectoryName(filePath);
-            if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
+            // CreateDirectory does nothing for a folder that is already there.
+            if (!string.IsNullOrEmpty(directory))
             {
                 Directory.CreateDirectory(directory);
             }
