@@ -56,17 +56,26 @@ namespace PhotoEditor
             // The object key is yunPath followed by uuid, so uploading again under the same uuid
             // replaces the stored object.
             localFile = yunPath + uuid;
-            using (var imageFile = System.IO.File.Open(localPath, FileMode.Open))
+            try
             {
-                var result = client.PutObject(bucket, localFile, imageFile, meta);
-                tsslMsg.Text = "完成";
-                // A null result or an empty ETag counts as a failed upload.
-                if (result == null || string.IsNullOrEmpty(result.ETag))
+                using (var imageFile = System.IO.File.Open(localPath, FileMode.Open))
                 {
-                    return false;
+                    var result = client.PutObject(bucket, localFile, imageFile, meta);
+                    tsslMsg.Text = "完成";
+                    // A null result or an empty ETag counts as a failed upload.
+                    if (result == null || string.IsNullOrEmpty(result.ETag))
+                    {
+                        return false;
+                    }
+                    return true;
                 }
-                return true;
             }
+            catch (System.Exception err)
+            {
+                // An error while uploading shows in the status bar and counts as a failed upload.
+                tsslMsg.Text = (err.Message);
+            }
+            return false;
         }
 
         private void tsmiPastePic_Click(object sender, EventArgs e)
@@ -103,8 +112,10 @@ namespace PhotoEditor
                 // An empty name means saving failed, so nothing is uploaded.
                 if (fName != "")
                 {
-                    uploadAliyun(fName);
-                    uploadSuccess = true;
+                    if (uploadAliyun(fName))
+                    {
+                        uploadSuccess = true;
+                    }
                 }
             }
 
@@ -129,7 +140,11 @@ namespace PhotoEditor
                     if (data.GetDataPresent(DataFormats.FileDrop))
                     {
                         string[] Path = (string[])data.GetData(DataFormats.FileDrop);
-                        image = System.Drawing.Image.FromFile(Path[0]);
+                        // The copy is returned and the loaded file is released at once.
+                        using (System.Drawing.Image fileImage = System.Drawing.Image.FromFile(Path[0]))
+                        {
+                            return new Bitmap(fileImage);
+                        }
                     }
                 }
                 if (image != null)
@@ -260,10 +275,17 @@ namespace PhotoEditor
             if (openFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 string filePath = openFileDialog1.FileName;
-                Bitmap bmp = new Bitmap(filePath, false);
-                bmp = resizePic(bmp);
-                picView.Image = bmp;
-                uploadPic(bmp);
+                try
+                {
+                    Bitmap bmp = new Bitmap(filePath, false);
+                    bmp = resizePic(bmp);
+                    picView.Image = bmp;
+                    uploadPic(bmp);
+                }
+                catch (System.Exception err)
+                {
+                    tsslMsg.Text = (err.Message);
+                }
             }
         }
 
@@ -285,7 +307,10 @@ namespace PhotoEditor
                             picView.Image = bmp;
                             uploadPic(bmp);
                         }
-                        catch { }
+                        catch (System.Exception err)
+                        {
+                            tsslMsg.Text = (err.Message);
+                        }
                     }
                 }
             if (e.Data.GetDataPresent(DataFormats.Text))
@@ -293,10 +318,17 @@ namespace PhotoEditor
                 string filePath = e.Data.GetData(DataFormats.Text).ToString();
                 if (File.Exists(filePath))
                 {
-                    Bitmap bmp = new Bitmap(filePath, false);
-                    bmp = resizePic(bmp);
-                    picView.Image = bmp;
-                    uploadPic(bmp);
+                    try
+                    {
+                        Bitmap bmp = new Bitmap(filePath, false);
+                        bmp = resizePic(bmp);
+                        picView.Image = bmp;
+                        uploadPic(bmp);
+                    }
+                    catch (System.Exception err)
+                    {
+                        tsslMsg.Text = (err.Message);
+                    }
                 }
                 else
                 {
@@ -351,7 +383,7 @@ namespace PhotoEditor
                 tsslMsg.Text = "";
                 // A picture shown by an existing uuid counts as success, so closing returns OK
                 // without a new upload.
-                uploadSuccess = true;
+                uploadSuccess = bmp != null;
             }
         }
 

@@ -104,6 +104,29 @@ namespace PhotoEditor.Tests
                 Assert.Equal(DragDropEffects.Copy, Drop(form, new DataObject(DataFormats.Text, file)));
 
                 Assert.Equal(new Size(640, 480), StoredSize("metel/courseimg/path"));
+
+                // A path to a file that is no picture shows its error instead of ending the dialog.
+                string notes = Path.Combine(store, "notes.txt");
+                File.WriteAllText(notes, "not a picture");
+                Drop(form, new DataObject(DataFormats.Text, notes));
+                Assert.NotEqual("完成", Get<ToolStripStatusLabel>(form, "tsslMsg").Text);
+            }
+        }
+
+        [Fact]
+        public void FailedUploadFromMenuShowsErrorAndDoesNotCloseOk()
+        {
+            // A file where the store's folder should be makes the upload fail.
+            string blocked = SaveFile(Picture(10, 10), "blocked");
+            Environment.SetEnvironmentVariable("OSS_STORE", blocked);
+            using (var form = new frmPhoto("metel/courseimg/", "unstored"))
+            {
+                Clipboard.SetDataObject(new DataObject(Picture(100, 100)));
+                Get<PictureBox>(form, "picView").ContextMenuStrip.Items["tsmiPastePic"].PerformClick();
+                Call(form, "frmPhoto_FormClosing", form, new FormClosingEventArgs(CloseReason.UserClosing, false));
+
+                Assert.Contains(blocked, Get<ToolStripStatusLabel>(form, "tsslMsg").Text);
+                Assert.NotEqual(DialogResult.OK, form.DialogResult);
             }
         }
 
