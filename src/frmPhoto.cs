@@ -167,24 +167,24 @@ namespace PhotoEditor
         private string savePic(Bitmap bitmap)
         {
 
-            // id1 records the last step reached, so the error message shows where saving stopped.
-            int id1 = 0;
+            // step records the last step reached, so the error message shows where saving stopped.
+            int step = 0;
             try
             {
                 // 保存图片至软件目录的temp文件夹中  
                 string bitmapFile = "";
-                id1 = 1;
+                step = 1;
                 Color backColor = System.Drawing.Color.FromArgb(255, 50, 50, 50);
-                id1 = 2;
+                step = 2;
                 // This throws for pictures smaller than 2x2; the catch then reports step 2 and
                 // returns "".
                 Color pixelColor = bitmap.GetPixel(1, 1);
-                id1 = 3;
+                step = 3;
 
                 // 在上传之前先删除本地文件，不删除文件名一样时上传到阿里云的时候覆盖不了
                 if (System.IO.File.Exists(bitmapFile))
                 {
-                    id1 = 4;
+                    step = 4;
                     System.IO.File.Delete(bitmapFile);
                 }
 
@@ -192,28 +192,28 @@ namespace PhotoEditor
                 // which keeps alpha.
                 if (pixelColor.A == backColor.A)
                 {
-                    id1 = 5;
+                    step = 5;
                     // Both formats use a fixed temp file, so each save replaces the previous one.
                     bitmapFile = AppDomain.CurrentDomain.BaseDirectory + @"\temp\temp.jpg";
                     IO.File.CreateFileDirectory(bitmapFile);
-                    id1 = 6;
+                    step = 6;
                     bitmap.Save(bitmapFile, ImageFormat.Jpeg);
-                    id1 = 7;
+                    step = 7;
                     return bitmapFile;
                 }
-                id1 = 8;
+                step = 8;
                 bitmapFile = Application.StartupPath + @"\temp\temp.png";
                 IO.File.CreateFileDirectory(bitmapFile);
-                id1 = 9;
+                step = 9;
                 bitmap.Save(bitmapFile, ImageFormat.Png);
-                id1 = 10;
+                step = 10;
                 return bitmapFile;
 
 
             }
             catch (Exception error)
             {
-                MessageBox.Show(string.Format("出错({0}):", id1) + error.Message);
+                MessageBox.Show(string.Format("出错({0}):", step) + error.Message);
             }
             return "";
         }
