@@ -46,7 +46,7 @@ namespace PhotoEditor
             String accessKeyId = "YOUR_ACCESS_KEY_ID"; 
             String accessKeySecret = "YOUR_ACCESS_KEY_SECRET";
             String bucket = "hz-img-nar-gd";
-            string localFile = "";//文件上传绝对路径地址
+            string objectKey = "";//文件上传绝对路径地址
             //创建上传Object的Metadata
             ObjectMetadata meta = new ObjectMetadata();
             meta.UserMetadata.Add("batchno", "user upload course image");
@@ -55,12 +55,12 @@ namespace PhotoEditor
             var client = new OssClient(accessKeyId, accessKeySecret);
             // The object key is yunPath followed by uuid, so uploading again under the same uuid
             // replaces the stored object.
-            localFile = yunPath + uuid;
+            objectKey = yunPath + uuid;
             try
             {
                 using (var imageFile = System.IO.File.Open(localPath, FileMode.Open))
                 {
-                    var result = client.PutObject(bucket, localFile, imageFile, meta);
+                    var result = client.PutObject(bucket, objectKey, imageFile, meta);
                     tsslMsg.Text = "完成";
                     // A null result or an empty ETag counts as a failed upload.
                     if (result == null || string.IsNullOrEmpty(result.ETag))
@@ -139,9 +139,9 @@ namespace PhotoEditor
                 {
                     if (data.GetDataPresent(DataFormats.FileDrop))
                     {
-                        string[] Path = (string[])data.GetData(DataFormats.FileDrop);
+                        string[] files = (string[])data.GetData(DataFormats.FileDrop);
                         // The copy is returned and the loaded file is released at once.
-                        using (System.Drawing.Image fileImage = System.Drawing.Image.FromFile(Path[0]))
+                        using (System.Drawing.Image fileImage = System.Drawing.Image.FromFile(files[0]))
                         {
                             return new Bitmap(fileImage);
                         }
@@ -297,12 +297,12 @@ namespace PhotoEditor
             picView.Focus();
             if (e.Data.GetDataPresent(DataFormats.FileDrop)) //判断拖进来的是否为文件
                 {
-                    string[] array = (string[])e.Data.GetData(DataFormats.FileDrop); //获取拖动文件的名字
-                    if ((array.Length != 0) && File.Exists(array[0]))
+                    string[] files = (string[])e.Data.GetData(DataFormats.FileDrop); //获取拖动文件的名字
+                    if ((files.Length != 0) && File.Exists(files[0]))
                     {
                         try
                         {
-                            var bmp = new Bitmap(array[0]);
+                            var bmp = new Bitmap(files[0]);
                             bmp = resizePic(bmp);
                             picView.Image = bmp;
                             uploadPic(bmp);
