@@ -73,7 +73,7 @@ namespace PhotoEditor
             catch (System.Exception err)
             {
                 // An error while uploading shows in the status bar and counts as a failed upload.
-                tsslMsg.Text = (err.Message);
+                tsslMsg.Text = err.Message;
             }
             return false;
         }
@@ -149,8 +149,7 @@ namespace PhotoEditor
                 }
                 if (image != null)
                 {
-                    Bitmap bitMap = new Bitmap(image);
-                    return bitMap;
+                    return new Bitmap(image);
                 }
                 else
                 {
@@ -284,7 +283,7 @@ namespace PhotoEditor
                 }
                 catch (System.Exception err)
                 {
-                    tsslMsg.Text = (err.Message);
+                    tsslMsg.Text = err.Message;
                 }
             }
         }
@@ -309,7 +308,7 @@ namespace PhotoEditor
                         }
                         catch (System.Exception err)
                         {
-                            tsslMsg.Text = (err.Message);
+                            tsslMsg.Text = err.Message;
                         }
                     }
                 }
@@ -327,7 +326,7 @@ namespace PhotoEditor
                     }
                     catch (System.Exception err)
                     {
-                        tsslMsg.Text = (err.Message);
+                        tsslMsg.Text = err.Message;
                     }
                 }
                 else
@@ -361,13 +360,12 @@ namespace PhotoEditor
                 byte[] bytes = wc.DownloadData(url);
                 // The stream is left open because GDI+ reads from it for the life of the bitmap.
                 MemoryStream ms = new MemoryStream(bytes);
-                Bitmap bmp = new Bitmap(ms);
-                return bmp;
+                return new Bitmap(ms);
             }
             catch (System.Exception err)
             {
                 // On failure the error shows in the status bar and the method returns null.
-                tsslMsg.Text = (err.Message);
+                tsslMsg.Text = err.Message;
             }
             return null;
         }
