@@ -274,17 +274,26 @@ namespace PhotoEditor
             if (openFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 string filePath = openFileDialog1.FileName;
-                try
-                {
-                    Bitmap bmp = new Bitmap(filePath, false);
-                    bmp = resizePic(bmp);
-                    picView.Image = bmp;
-                    uploadPic(bmp);
-                }
-                catch (System.Exception err)
-                {
-                    tsslMsg.Text = err.Message;
-                }
+                newPicFromFile(filePath);
+            }
+        }
+
+        /// <summary>
+        /// Loads a picture file, shrinks, shows and uploads it. A file that can't be read as a
+        /// picture shows its error in the status bar.
+        /// </summary>
+        private void newPicFromFile(string filePath)
+        {
+            try
+            {
+                Bitmap bmp = new Bitmap(filePath, false);
+                bmp = resizePic(bmp);
+                picView.Image = bmp;
+                uploadPic(bmp);
+            }
+            catch (System.Exception err)
+            {
+                tsslMsg.Text = err.Message;
             }
         }
 
@@ -299,17 +308,7 @@ namespace PhotoEditor
                     string[] files = (string[])e.Data.GetData(DataFormats.FileDrop); //获取拖动文件的名字
                     if ((files.Length != 0) && File.Exists(files[0]))
                     {
-                        try
-                        {
-                            var bmp = new Bitmap(files[0]);
-                            bmp = resizePic(bmp);
-                            picView.Image = bmp;
-                            uploadPic(bmp);
-                        }
-                        catch (System.Exception err)
-                        {
-                            tsslMsg.Text = err.Message;
-                        }
+                        newPicFromFile(files[0]);
                     }
                 }
             if (e.Data.GetDataPresent(DataFormats.Text))
@@ -317,17 +316,7 @@ namespace PhotoEditor
                 string filePath = e.Data.GetData(DataFormats.Text).ToString();
                 if (File.Exists(filePath))
                 {
-                    try
-                    {
-                        Bitmap bmp = new Bitmap(filePath, false);
-                        bmp = resizePic(bmp);
-                        picView.Image = bmp;
-                        uploadPic(bmp);
-                    }
-                    catch (System.Exception err)
-                    {
-                        tsslMsg.Text = err.Message;
-                    }
+                    newPicFromFile(filePath);
                 }
                 else
                 {
